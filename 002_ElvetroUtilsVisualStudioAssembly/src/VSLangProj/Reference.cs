@@ -1,0 +1,13 @@
+using System.Runtime.InteropServices;
+
+namespace VSLangProj {
+    /// <summary>
+    /// Embedded interop type: only the Path property is declared, bound by its DispId.
+    /// </summary>
+    [ComImport]
+    [TypeIdentifier]
+    [Guid("35D6FB50-35B6-4c81-B91C-3930B0D95386")]
+    public interface Reference {
+        string Path { [DispId(8)][return: MarshalAs(UnmanagedType.BStr)] get; }
+    }
+}
