@@ -6,6 +6,7 @@ using System.Windows;
 using Extensibility;
 using EnvDTE;
 using EnvDTE80;
+using Microsoft.VisualStudio.CommandBars;
 using VSLangProj;
 
 namespace Elvetro.Utils.VisualStudio.AssemblyInfoDialog {
@@ -14,7 +15,8 @@ namespace Elvetro.Utils.VisualStudio.AssemblyInfoDialog {
     public class Connect : IDTExtensibility2 {
         private DTE2 _applicationObject;
         /// <summary>
-        /// Nothing in the code shown adds to this list; disconnecting only clears it.
+        /// OnStartupComplete adds each button's events here, which keeps them alive; disconnecting
+        /// clears it.
         /// </summary>
         private readonly IList<CommandBarEvents> _handlers;
 
@@ -46,6 +48,20 @@ namespace Elvetro.Utils.VisualStudio.AssemblyInfoDialog {
         /// <param name='custom'>Array of parameters that are host application specific.</param>
         /// <seealso class='IDTExtensibility2' />		
         public void OnAddInsUpdate(ref Array custom) {}
+
+        /// <summary>Implements the OnStartupComplete method of the IDTExtensibility2 interface. Receives notification that the host application has completed loading.</summary>
+        /// <param name='custom'>Array of parameters that are host application specific.</param>
+        /// <seealso class='IDTExtensibility2' />
+        public void OnStartupComplete(ref Array custom) {
+            var commandBars = (CommandBars) _applicationObject.CommandBars;
+            foreach (var commandBarName in new[] { "Project", "Reference Item" }) {
+                var button = (CommandBarButton) commandBars[commandBarName].Controls.Add(MsoControlType.msoControlButton, Temporary: true);
+                button.Caption = "Assembly Information";
+                var handler = (CommandBarEvents) _applicationObject.Events.CommandBarEvents[button];
+                handler.Click += AssemblyInformationButtonClicked;
+                _handlers.Add(handler);
+            }
+        }
 
         /// <summary>
         /// Does nothing when the selection is not a project or reference, and no dialog opens when

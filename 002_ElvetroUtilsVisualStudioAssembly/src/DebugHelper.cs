@@ -17,6 +17,7 @@ namespace Elvetro.Utils.VisualStudio.AssemblyInfoDialog {
 
             var allAssemblies = System.AppDomain.CurrentDomain.GetAssemblies();
             foreach (var assembly in allAssemblies) {
+                IdentifyInternalObjectTypes(item, assembly);
             }
         }
 
@@ -29,7 +30,9 @@ namespace Elvetro.Utils.VisualStudio.AssemblyInfoDialog {
 
             var exportedTypes = assemblyToCheck.GetExportedTypes();
             foreach (var exportedType in exportedTypes) {
-                exportedType.IsInstanceOfType(item.Object);
+                if (exportedType.IsInstanceOfType(item.Object)) {
+                    Debug.WriteLine(exportedType.FullName);
+                }
             }
         }
     }
