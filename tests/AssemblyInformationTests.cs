@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Elvetro.Utils.VisualStudio.AssemblyInfoDialog;
@@ -10,9 +11,9 @@ namespace AssemblyInfoDialog.Tests {
             return AssemblyFilePathStrategy.Create(itemPath).GetFilePath();
         }
 
-        private static string Row(string itemPath, string name) {
+        private static Dictionary<string, string> Rows(string itemPath) {
             var assembly = AssemblyLoader.Load(GetFilePath(itemPath));
-            return AssemblyInformationCollector.Collect(assembly).Single(x => x.Name == name).Value;
+            return AssemblyInformationCollector.Collect(assembly).ToDictionary(x => x.Name, x => x.Value);
         }
 
         private static string WriteProject(string directory, params string[] outputPaths) {
@@ -34,18 +35,18 @@ namespace AssemblyInfoDialog.Tests {
             var output = Directory.CreateDirectory(Path.Combine(directory, "bin/Release")).FullName;
             var dll = Path.Combine(output, "Sample.dll");
             File.Copy(typeof(AssemblyLoader).Assembly.Location, dll);
-            var project = WriteProject(directory, "bin/Debug/", "bin/Release/");
+            var rows = Rows(WriteProject(directory, "bin/Debug/", "bin/Release/"));
 
-            Assert.Equal("Elvetro.Utils.VisualStudio.AssemblyInfoDialog", Row(project, "Name"));
-            Assert.Equal("1.0.0.0", Row(project, "Version"));
-            Assert.Equal(dll, Row(project, "File Path"));
-            Assert.Equal(output, Row(project, "Directory"));
+            Assert.Equal("Elvetro.Utils.VisualStudio.AssemblyInfoDialog", rows["Name"]);
+            Assert.Equal("1.0.0.0", rows["Version"]);
+            Assert.Equal(dll, rows["File Path"]);
+            Assert.Equal(output, rows["Directory"]);
         }
 
         [Fact]
         public void ReferenceShowsItsPublicKeyTokenOrNone() {
-            Assert.Equal("8d05b1bb7a6fdb6c", Row(typeof(FactAttribute).Assembly.Location, "Public Key Token"));
-            Assert.Equal("<n/a>", Row(typeof(AssemblyLoader).Assembly.Location, "Public Key Token"));
+            Assert.Equal("8d05b1bb7a6fdb6c", Rows(typeof(FactAttribute).Assembly.Location)["Public Key Token"]);
+            Assert.Equal("<n/a>", Rows(typeof(AssemblyLoader).Assembly.Location)["Public Key Token"]);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace AssemblyInfoDialog.Tests
 {
 	public class CustomInstallerTests
 	{
-		private const string VisualStudioKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\VisualStudio\10.0\Setup\VS";
+		private const string VisualStudioKey = @"SOFTWARE\Microsoft\VisualStudio\10.0\Setup\VS";
 		private const string AddInName = "Elvetro.Utils.VisualStudio.AssemblyInfoDialog.addin";
 
 		// The runner shadow-copies assemblies, so Location is not the output folder.
@@ -27,32 +27,32 @@ namespace AssemblyInfoDialog.Tests
 			return installer;
 		}
 
-		private static void SetEnvironmentDirectory(object directory)
+		private static void SetEnvironmentDirectory(RegistryKey key, object directory)
 		{
-			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio\10.0\Setup\VS"))
+			if (directory == null)
 			{
-				if (directory == null)
-				{
-					key.DeleteValue("EnvironmentDirectory", false);
-				}
-				else
-				{
-					key.SetValue("EnvironmentDirectory", directory);
-				}
+				key.DeleteValue("EnvironmentDirectory", false);
+			}
+			else
+			{
+				key.SetValue("EnvironmentDirectory", directory);
 			}
 		}
 
 		private static void WithEnvironmentDirectory(string directory, Action action)
 		{
-			object previous = Registry.GetValue(VisualStudioKey, "EnvironmentDirectory", null);
-			SetEnvironmentDirectory(directory);
-			try
+			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(VisualStudioKey))
 			{
-				action();
-			}
-			finally
-			{
-				SetEnvironmentDirectory(previous);
+				object previous = key.GetValue("EnvironmentDirectory");
+				SetEnvironmentDirectory(key, directory);
+				try
+				{
+					action();
+				}
+				finally
+				{
+					SetEnvironmentDirectory(key, previous);
+				}
 			}
 		}
 
