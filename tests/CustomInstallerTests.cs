@@ -90,7 +90,7 @@ namespace AssemblyInfoDialog.Tests
 			WithEnvironmentDirectory(null, () =>
 			{
 				var savedState = new Hashtable();
-				CreateInstaller().Install(savedState);
+				Assert.Throws<InvalidOperationException>(() => CreateInstaller().Install(savedState));
 
 				Assert.True(File.Exists(AddInsFile()));
 				Assert.False(savedState.Contains("productExtensionDirectory"));

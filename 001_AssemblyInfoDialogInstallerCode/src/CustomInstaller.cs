@@ -70,6 +70,7 @@ namespace AssemblyInfoDialog.Installer.Code
 			catch (Exception ex)
 			{
 				System.IO.File.WriteAllText("c:\\exception.txt", ex.ToString());
+				throw;
 			}
 		}
 
@@ -195,11 +196,13 @@ namespace AssemblyInfoDialog.Installer.Code
 			string environmentDirectoryValue = null;
 			try
 			{
-				RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\VisualStudio\10.0\Setup\VS");
-				if (key != null)
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\VisualStudio\10.0\Setup\VS"))
 				{
-					// A missing value makes ToString throw. The catch below turns that into false.
-					environmentDirectoryValue = key.GetValue("EnvironmentDirectory").ToString();
+					if (key != null)
+					{
+						// A missing value makes ToString throw. The catch below turns that into false.
+						environmentDirectoryValue = key.GetValue("EnvironmentDirectory").ToString();
+					}
 				}
 			}
 			catch

@@ -10,13 +10,13 @@ namespace Elvetro.Utils.VisualStudio.AssemblyInfoDialog {
             if (!string.IsNullOrEmpty(extension)) {
                 const RegexOptions options = RegexOptions.IgnoreCase;
 
-                // Matching is case-insensitive and unanchored, so ".CSPROJ" matches as well as
-                // .fsproj and .vbproj.
-                if (Regex.IsMatch(extension, @"\.(?:cs|fs|vb)proj", options)) {
+                // Matching is case-insensitive and anchored, so ".CSPROJ" matches as well as
+                // .fsproj and .vbproj, and ".csprojx" does not.
+                if (Regex.IsMatch(extension, @"^\.(?:cs|fs|vb)proj$", options)) {
                     return new RetrieveAssemblyFilePathFromProjectFile(itemPath);
                 }
 
-                if (Regex.IsMatch(extension, @"\.(?:exe|dll)", options)) {
+                if (Regex.IsMatch(extension, @"^\.(?:exe|dll)$", options)) {
                     return new ReturnAssemblyFilePathDirectly(itemPath);
                 }
             }

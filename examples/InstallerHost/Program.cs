@@ -32,10 +32,17 @@ namespace InstallerHost
 			if (args[0] == "install")
 			{
 				savedState = new Hashtable();
-				installer.Install(savedState);
-				using (FileStream stream = File.Create(stateFile))
+				try
 				{
-					formatter.Serialize(stream, savedState);
+					installer.Install(savedState);
+				}
+				finally
+				{
+					// A failed install keeps its state too, so that rollback can remove what it made.
+					using (FileStream stream = File.Create(stateFile))
+					{
+						formatter.Serialize(stream, savedState);
+					}
 				}
 			}
 			else
