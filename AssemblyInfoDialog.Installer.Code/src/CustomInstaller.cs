@@ -133,13 +133,13 @@ namespace AssemblyInfoDialog.Installer.Code
 		private static void HandleAddInFile(System.Collections.IDictionary savedState, DirectoryInfo installationDirectory)
 		{
 			// As with the manifest, only the first .addin returned is used.
-			FileInfo[] addInFileInfo = installationDirectory.GetFiles("*.addin", SearchOption.TopDirectoryOnly);
-			if (addInFileInfo.Length == 0)
+			FileInfo[] addInFileInfos = installationDirectory.GetFiles("*.addin", SearchOption.TopDirectoryOnly);
+			if (addInFileInfos.Length == 0)
 			{
 				throw new InvalidOperationException(string.Format("No .addin file was found at '{0}'.", installationDirectory.FullName));
 			}
 
-			XDocument document = XDocument.Load(addInFileInfo[0].FullName);
+			XDocument document = XDocument.Load(addInFileInfos[0].FullName);
 			XNamespace ns = "http://schemas.microsoft.com/AutomationExtensibility";
 			XElement assemblyElement = document.Root.Element(ns + "Addin").Element(ns + "Assembly");
 
@@ -148,7 +148,7 @@ namespace AssemblyInfoDialog.Installer.Code
 
 			// Save the .addin file to the visual studio Addins directory.
 
-			string destinationAddInFile = System.IO.Path.Combine(CheckGetVisualStudioAddInsDirectory().FullName, addInFileInfo[0].Name);
+			string destinationAddInFile = System.IO.Path.Combine(CheckGetVisualStudioAddInsDirectory().FullName, addInFileInfos[0].Name);
 			document.Save(destinationAddInFile);
 			// This is recorded only after the save succeeds, so Cleanup deletes a file only when
 			// one was written.

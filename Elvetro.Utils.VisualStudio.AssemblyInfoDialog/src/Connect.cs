@@ -81,9 +81,9 @@ namespace Elvetro.Utils.VisualStudio.AssemblyInfoDialog {
         /// Returns null once an error message has been shown, and otherwise the rows to display.
         /// </summary>
         private static IEnumerable<AssemblyInformation> CheckLoadAssemblyInformation(string itemPath) {
-            IAssemblyFilePathStrategy assemblyFilePathStategy;
+            IAssemblyFilePathStrategy assemblyFilePathStrategy;
             try {
-                assemblyFilePathStategy = AssemblyFilePathStrategy.Create(itemPath);
+                assemblyFilePathStrategy = AssemblyFilePathStrategy.Create(itemPath);
             }
             catch (MissingAssemblyFilePathStrategyException) {
                 return ShowMessage("Only C# project templates (.csproj) are currently supported. We're working on supporting VB projects (.vbproj).");
@@ -91,7 +91,7 @@ namespace Elvetro.Utils.VisualStudio.AssemblyInfoDialog {
 
             // A project that has not been built gives a null path, since no candidate output file
             // exists.
-            string assemblyFilePath = assemblyFilePathStategy.GetFilePath();
+            string assemblyFilePath = assemblyFilePathStrategy.GetFilePath();
             if (string.IsNullOrEmpty(assemblyFilePath)) {
                 return ShowMessage("No assembly file available for inspection. Have you built your project yet?");
             }
